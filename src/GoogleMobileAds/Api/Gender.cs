@@ -1,0 +1,15 @@
+namespace GoogleMobileAds.Api
+{
+    /// <summary>
+    /// Represents the gender of a user.
+    /// </summary>
+    public enum Gender
+    {
+        /// <summary>
+        /// Unknown is the first member, so it is the default value.
+        /// </summary>
+        Unknown,
+        Male,
+        Female
+    }
+}
