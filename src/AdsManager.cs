@@ -462,6 +462,7 @@ public class AdsManager : MonoBehaviour
 
 	public static void ShowInterstitial()
 	{
+		if (interstitial != null && interstitial.IsLoaded()) interstitial.Show();
 	}
 
 	static void OnInterstitialLoaded(object sender, EventArgs args)

@@ -40,9 +40,9 @@ public class App : MonoBehaviour
 		SocialManager.Init();
 		SoundManager.Init();
 
-		// A locked first level means a new player, who goes straight into that level instead of
-		// the lobby.
-		if (Profile.levelsList.levels[0].state == PlayableLevel.State.Locked)
+		// A first level not yet completed means a new player, who goes straight into that level
+		// instead of the lobby.
+		if (Profile.levelsList.levels[0].state == LevelState.Uncompleted)
 		{
 			Profile.currentLevel = Profile.levelsList.levels[0];
 			Profile.levelsList.LoadLevelInfo(Profile.currentLevel.id);

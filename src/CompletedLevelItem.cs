@@ -25,7 +25,7 @@ public class CompletedLevelItem : LevelItem
         {
             return;
         }
-        if (level.source == LevelSource.Info)
+        if (level.source == LevelSource.Local)
         {
             // The info is loaded before UpdateImage reads level.info.
             Profile.levelsList.LoadLevelInfo(level.id);

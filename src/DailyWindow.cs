@@ -86,7 +86,7 @@ public class DailyWindow : WideWindow {
         LevelProfile level = Profile.dailyLevels[0];
         // An internal level or an already loaded bundle starts at once; otherwise the bundle is
         // downloaded first.
-        if(level.source == LevelSource.Internal) {
+        if(level.source == LevelSource.Local) {
             Profile.gameMode = GameMode.Daily;
             Profile.currentLevel = level;
             ScenesManager.LoadScene("Level");

@@ -319,7 +319,7 @@ public class Level : MonoBehaviour
 
 		FBManager.LogLevelCompleted(Profile.currentLevel.id);
 
-		if (Profile.gameMode == GameMode.Story && (Profile.currentLevel.id == "1" || Profile.currentLevel.id == "2"))
+		if (Profile.gameMode == GameMode.Normal && (Profile.currentLevel.id == "1" || Profile.currentLevel.id == "2"))
 		{
 			FBManager.LogTutorialCompleted(Profile.currentLevel.id);
 		}
@@ -447,7 +447,7 @@ public class Level : MonoBehaviour
             SoundManager.PlaySoundFX("correct");
 
             completed = true;
-			if (Profile.gameMode == GameMode.Story || Profile.gameMode == GameMode.Daily)
+			if (Profile.gameMode == GameMode.Normal || Profile.gameMode == GameMode.Daily)
 			{
 				Profile.currentLevel.state = LevelState.Completed;
 			}
@@ -462,6 +462,7 @@ public class Level : MonoBehaviour
 
             touchMask.SetActive(true);
             handPointer.ShowContinue();
+            touchMessage.Show();
 
             SendEndStatistic();
 
@@ -649,7 +650,7 @@ public class Level : MonoBehaviour
 
 		int numberOfCompletedLevels = Profile.GetNumberOfCompletedLevels();
 		bool rateUs = false;
-		if (!Profile.rateUsNeverShowAgain && Profile.gameMode == GameMode.Story)
+		if (!Profile.rateUsNeverShowAgain && Profile.gameMode == GameMode.Normal)
 		{
 			// The thresholds are checked from highest to lowest, so a player past several
 			// thresholds at once sees only one prompt. Reaching the third threshold stops any
@@ -714,7 +715,7 @@ public class Level : MonoBehaviour
 
 	public void PlayNextLevel(bool exitIfLoadingError = true)
 	{
-		if (Profile.gameMode == GameMode.Story)
+		if (Profile.gameMode == GameMode.Normal)
 		{
 			int index = Info.GetLevelIndexInEpisode(Profile.currentLevel.id);
 			// The last level of an episode returns to the level list instead of playing on.
@@ -775,7 +776,7 @@ public class Level : MonoBehaviour
 
 	void LoadNextLevel(LevelProfile nextLevel, bool exitIfLoadingError, string exitScene = "LevelsList")
 	{
-		if (nextLevel.source == SourceKind.Internal)
+		if (nextLevel.source == LevelSource.Local)
 		{
 			Profile.currentLevel = nextLevel;
 			Profile.levelsList.LoadLevelInfo(Profile.currentLevel.id);

@@ -113,7 +113,7 @@ public class LevelsList: MonoBehaviour {
 				if (levelItems[i].level.state == LevelState.Skipped) {
 					lastSkippedLevelItemIndex = i;
 				}
-				if (levelItems[i].level.state == LevelState.NotCompleted) {
+				if (levelItems[i].level.state == LevelState.Uncompleted) {
 					firstUncompletedLevelItemIndex = i;
 					break;
 				}
@@ -148,7 +148,7 @@ public class LevelsList: MonoBehaviour {
 			source = sourceUncompletedLevelItem;
 		} else if (Profile.IsLevelLocked(level)) {
 			source = sourceLockedLevelItem;
-		} else if (level.state == LevelState.NotCompleted) {
+		} else if (level.state == LevelState.Uncompleted) {
 			source = sourceUncompletedLevelItem;
 		}
 		GameObject gameObject = Instantiate(source);

@@ -41,7 +41,7 @@ public class PauseWindow : WideWindow {
     public void OnExitButtonClick() {
         SoundManager.PlaySoundFX("tap");
 
-        if (Profile.gameMode == GameMode.Classic) {
+        if (Profile.gameMode == GameMode.Normal) {
             ScenesManager.LoadScene("LevelsList");
         } else if (Profile.gameMode == GameMode.Blitz) {
             WindowsManager.ShowWindow("BlitzFinishWindow");
@@ -60,7 +60,7 @@ public class PauseWindow : WideWindow {
     public void OnSkipButtonClick() {
         SoundManager.PlaySoundFX("tap");
 
-        if (Profile.gameMode == GameMode.Classic) {
+        if (Profile.gameMode == GameMode.Normal) {
             // On the last level of the episode, skip returns to the levels list instead of opening
             // the next level.
             if (Info.GetLevelIndexInEpisode(Profile.currentLevel.id) == Info.episodes[Profile.levelsList.pageIndex].levels.Count - 1) {

@@ -69,7 +69,7 @@ public class Profile
 	{
 		get
 		{
-            return 9999999;
+            return _hintsCount;
 		}
 
 		set
@@ -89,7 +89,7 @@ public class Profile
 	{
 		get
 		{
-            return 9999999;
+            return _skipsCount;
 		}
 
 		set
@@ -108,7 +108,7 @@ public class Profile
     {
         get
         {
-            return 9999999;
+            return _timesCount;
         }
 
         set

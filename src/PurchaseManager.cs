@@ -75,7 +75,7 @@ public class PurchaseManager: MonoBehaviour, IStoreListener {
 
 	public static bool isInitialized {
 		get {
-			return true;
+			return _storeController != null;
 		}
 	}
 
@@ -110,10 +110,12 @@ public class PurchaseManager: MonoBehaviour, IStoreListener {
 		initInProgress = false;
 		_storeController = controller;
 		_storeExtensionProvider = extensions;
+		if (OnInit != null) OnInit();
 	}
 
 	public void OnInitializeFailed(InitializationFailureReason error) {
 		initInProgress = false;
+		if (OnInitFail != null) OnInitFail();
 	}
 
 	public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args) {

@@ -29,7 +29,7 @@ public class ThemeItem : MonoBehaviour
 		// Only the first level is previewed; the theme must contain at least one level.
 		level = theme.levels[0];
 
-		if (level.source == LevelsList.LevelSource.Game)
+		if (level.source == LevelSource.Local)
 		{
 			Profile.levelsList.LoadLevelInfo(level.id);
 

@@ -17,7 +17,7 @@ public class Tutorial : MonoBehaviour
 
     private void Start()
     {
-        if(Profile.gameMode == GameMode.Classic && (Profile.currentLevel.id == "1" || Profile.currentLevel.id == "2"))
+        if(Profile.gameMode == GameMode.Normal && (Profile.currentLevel.id == "1" || Profile.currentLevel.id == "2"))
         {
             StartCoroutine(Init());
             Localizing.OnLanguageChange += OnLanguageChange;

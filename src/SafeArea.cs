@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks the screen's safe area; LevelBackground reads its RectTransform's anchors.
+/// </summary>
+public class SafeArea: MonoBehaviour {
+}
