@@ -13,8 +13,8 @@ public static class Host
 		{ "Lobby", new[] { new[] { typeof(Lobby) } } },
 		{ "LevelsList", new[] { new[] { typeof(LevelsList) } } },
 		{ "Level", new[] { new[] { typeof(Level) }, new[] { typeof(Tutorial) }, new[] { typeof(LevelCamera), typeof(Camera) } } },
-		{ "ThemesList", new[] { new[] { typeof(ThemesList) } } },
-		{ "BrilaTor", new[] { new[] { typeof(BrilaTor), typeof(BrilaTorList) } } },
+		{ "ThemesList", new[] { new[] { typeof(ThemesList) }, new[] { typeof(BackButton) } } },
+		{ "BrilaTor", new[] { new[] { typeof(BrilaTor), typeof(BrilaTorList) }, new[] { typeof(BackButton) } } },
 		{ "About", new[] { new[] { typeof(BackButton) } } },
 	};
 

@@ -186,6 +186,7 @@ public class Tutorial : MonoBehaviour
                 // and the chain to be incomplete.
                 if (Level.instance.selectedImages.Count < Level.instance.images.Count && Level.instance.selectedImages[Level.instance.selectedImages.Count - 1].index == Level.instance.selectedImages.Count - 1)
                 {
+                    if (delayTween != null) delayTween.Kill();
                     delayFactor = 0f;
                     // A 0-to-1 tween is used as a 5 s unscaled-time delay before pointing.
                     delayTween = DOTween.To(() => delayFactor, x => delayFactor = x, 1f, 5f).SetUpdate(true).OnComplete(ShowHandPointer);

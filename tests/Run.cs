@@ -19,18 +19,19 @@ public static class Run
 	public static string dataPath;
 
 	/// <summary>A first start with an empty data folder; the shipped web content unless another root is given.</summary>
-	public static void Fresh(string webRoot = null)
+	public static void Fresh(string webRoot = null, Action beforeBoot = null)
 	{
 		dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-		Restart(webRoot);
+		Restart(webRoot, beforeBoot);
 	}
 
-	/// <summary>Starts the app again on the same data folder, as after quitting it.</summary>
-	public static void Restart(string webRoot = null)
+	/// <summary>Starts the app again on the same data folder, as after quitting it; beforeBoot may set a stand-in's hook.</summary>
+	public static void Restart(string webRoot = null, Action beforeBoot = null)
 	{
 		ResetStatics();
 		Application.persistentDataPath = dataPath;
 		if (webRoot != null) WWW.webRoot = webRoot;
+		if (beforeBoot != null) beforeBoot();
 		Host.Boot();
 		Seconds(3f);
 	}

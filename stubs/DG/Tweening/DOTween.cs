@@ -25,8 +25,10 @@ namespace DG.Tweening
 			return Vector(null, duration, getter, setter, endValue);
 		}
 
-		/// <summary>Called by the engine each frame, after coroutines and before LateUpdate.</summary>
-		/// <summary>A callback's exception does not stop the other tweens; the first is rethrown at the end.</summary>
+		/// <summary>
+		/// Called by the engine each frame, after coroutines and before LateUpdate. A callback's exception
+		/// does not stop the other tweens; the first is rethrown at the end.
+		/// </summary>
 		internal static void Tick()
 		{
 			ExceptionDispatchInfo failure = null;
