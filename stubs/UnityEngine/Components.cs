@@ -82,7 +82,6 @@ namespace UnityEngine
 		}
 
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-		public Vector3 GetPosition(int index) { return positions[index]; }
 	}
 
 	public class TextMesh : Behaviour
