@@ -38,15 +38,11 @@ namespace GoogleMobileAds.Api
 
 	public class AdRequest
 	{
-		internal Dictionary<string, string> extras;
-
 		public class Builder
 		{
-			Dictionary<string, string> extras = new Dictionary<string, string>();
+			public Builder AddExtra(string key, string value) { return this; }
 
-			public Builder AddExtra(string key, string value) { extras[key] = value; return this; }
-
-			public AdRequest Build() { return new AdRequest { extras = new Dictionary<string, string>(extras) }; }
+			public AdRequest Build() { return new AdRequest(); }
 		}
 	}
 

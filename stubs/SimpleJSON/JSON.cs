@@ -67,13 +67,6 @@ namespace SimpleJSON
 			}
 		}
 
-		/// <summary>An object's key/value pairs in file order, for foreach.</summary>
-		public IEnumerator<KeyValuePair<string, JSONNode>> GetEnumerator()
-		{
-			if (element.ValueKind != JsonValueKind.Object) yield break;
-			foreach (JsonProperty property in element.EnumerateObject()) yield return new KeyValuePair<string, JSONNode>(property.Name, new JSONNode(property.Value));
-		}
-
 		/// <summary>A string's text, a number's or literal's text as written, "" for an object or array.</summary>
 		public string Value
 		{
