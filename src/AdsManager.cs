@@ -486,6 +486,7 @@ public class AdsManager : MonoBehaviour
 	static void OnInterstitialClosed(object sender, EventArgs args)
 	{
 		DebugLog("OnInterstitialClosed");
+		lastInterstitialTime = Time.unscaledTime;
 		DestroyInterstitial();
 		if (OnInterstitialHide != null) OnInterstitialHide();
 	}

@@ -25,6 +25,7 @@ public class CompletedLevelItem : LevelItem
         {
             return;
         }
+        StartCoroutine(ColorizeFill());
         if (level.source == LevelSource.Local)
         {
             // The info is loaded before UpdateImage reads level.info.

@@ -84,7 +84,7 @@ public class DailyWindow : WideWindow {
 
     private void PlayLevel() {
         LevelProfile level = Profile.dailyLevels[0];
-        // An internal level or an already loaded bundle starts at once; otherwise the bundle is
+        // A Local level or an already loaded bundle starts at once; otherwise the bundle is
         // downloaded first.
         if(level.source == LevelSource.Local) {
             Profile.gameMode = GameMode.Daily;

@@ -55,6 +55,7 @@ public class DevelopWindow : WideWindow {
     public void OnSkinButtonClick() {
         SoundManager.PlaySoundFX("tap");
 
+        Profile.currentSkin = Profile.nextSkin;
         ScenesManager.LoadScene(ScenesManager.currentScene);
     }
 

@@ -46,8 +46,7 @@ public class ImageInfo {
     if (jsonNode["fs"] != null) finishScale = jsonNode["fs"].AsFloat;
     minAngle = -45f;
     if (jsonNode["minA"] != null) minAngle = jsonNode["minA"].AsFloat;
-    // Both angle bounds default to -45, so the range is a single angle unless the data sets them.
-    maxAngle = -45f;
+    maxAngle = 45f;
     if (jsonNode["maxA"] != null) maxAngle = jsonNode["maxA"].AsFloat;
     colorize = false;
     color = Color.white;

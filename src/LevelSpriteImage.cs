@@ -13,7 +13,7 @@ public class LevelSpriteImage : LevelImage
             return;
         }
         Sprite sprite = null;
-        // Info levels load from Resources. Any other source loads from the level's asset bundle.
+        // Local levels load from Resources. Any other source loads from the level's asset bundle.
         if (Profile.currentLevel.source == LevelSource.Local)
         {
             sprite = Resources.Load<Sprite>("Levels/Images/" + info.path);

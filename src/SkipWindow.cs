@@ -224,7 +224,7 @@ public class SkipWindow : WideWindow
         }
         else
         {
-            // Only single-player levels are marked Skipped; in other modes tokens are still spent.
+            // Only Normal mode levels are marked Skipped; in other modes tokens are still spent.
             if (Profile.gameMode == GameMode.Normal)
                 Profile.currentLevel.state = LevelState.Skipped;
 

@@ -3,7 +3,7 @@ using System.Collections;
 using DG.Tweening;
 
 /// <summary>
-/// Runs only for Classic levels "1" and "2", and disables itself otherwise.
+/// Runs only for Normal mode levels "1" and "2", and disables itself otherwise.
 /// </summary>
 public class Tutorial : MonoBehaviour
 {

@@ -85,7 +85,7 @@ public class PlayTests
 		Run.Restart();
 		Click(Run.Find<Lobby>().OnEasyButtonClick, 2f);
 		LevelsList list = Run.Find<LevelsList>();
-		Assert.IsType<CompletedLevelItem>(Item("1"));
+		Assert.Equal(Info.GetTheme("time").color, ((CompletedLevelItem)Item("1")).fill.color);
 		Assert.IsType<UncompletedLevelItem>(Item("2"));
 		foreach (string id in new[] { "3", "4", "5", "6" }) Assert.IsType<LockedLevelItem>(Item(id));
 		Assert.Same(list.presetLevelsGroup.transform, Item("6").transform.parent);
@@ -118,6 +118,7 @@ public class PlayTests
 		Level first = level;
 		int n = first.images.Count;
 		Assert.Contains(first.images, i => i.positionIndex != i.index);
+		Assert.True(first.images.Select(i => i.transform.localEulerAngles.z).Distinct().Count() > 1);
 		Assert.All(first.images, i => Assert.Equal(first.imagePositions[i.positionIndex], i.transform.localPosition));
 		Play.TapIndex(n - 1);
 		Play.TapIndex(n - 2);
@@ -129,6 +130,7 @@ public class PlayTests
 		Play.Solve();
 		Run.Seconds(1);
 		Assert.True(first.completed);
+		Assert.All(first.images, i => Assert.Equal(0f, i.transform.localEulerAngles.z));
 		Assert.Equal((int)LevelState.Completed, PlayerPrefs.GetInt("Level.1"));
 		Assert.Equal("From dawn to night", first.title.text);
 		Assert.Equal(1f, first.titleCanvasGroup.alpha);
@@ -250,6 +252,7 @@ public class PlayTests
 		Click(Run.Window<MessageDialog>().OnOkButtonClick);
 		Lobby lobby = Run.Find<Lobby>();
 		Click(Run.Window<DevelopWindow>().OnSkinButtonClick, 2f);
+		Assert.Same(Info.skins[0], Profile.currentSkin);
 		Assert.Equal("Lobby", Run.scene);
 		Assert.NotSame(lobby, Run.Find<Lobby>());
 		Assert.Empty(Engine.errors);

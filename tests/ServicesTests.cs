@@ -19,6 +19,16 @@ public class ServicesTests
 		return Run.Find<Lobby>();
 	}
 
+	/// <summary>Leaves the level through the pause window's exit: a scene load.</summary>
+	static void ExitToList()
+	{
+		Level.instance.OnPauseButtonClick();
+		Run.Seconds(1);
+		Run.Window<PauseWindow>().OnExitButtonClick();
+		Run.Seconds(2);
+		Assert.Equal("LevelsList", Run.scene);
+	}
+
 	static MessageDialog Dialog()
 	{
 		return Run.Window<MessageDialog>();
@@ -110,12 +120,14 @@ public class ServicesTests
 		Run.Seconds(5);
 		Assert.Equal(1, loaded);
 		Assert.Equal(0, closed);
-		Level.instance.OnPauseButtonClick();
-		Run.Seconds(1);
-		Run.Window<PauseWindow>().OnExitButtonClick();
-		Run.Seconds(2);
-		Assert.Equal("LevelsList", Run.scene);
+		ExitToList();
 		Assert.Equal(1, closed);
+		Run.Find<LevelsList>().GetComponentsInChildren<LevelItem>()[0].OnButtonClick();
+		Run.Seconds(2);
+		ExitToList();
+		Assert.Equal(1, loaded);
+		Run.Seconds(180);
+		Assert.Equal(2, loaded);
 
 		Run.Fresh();
 		MobileAds.SetFailLoading(true);
