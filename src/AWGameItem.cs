@@ -58,6 +58,7 @@ public class AWGameItem : MonoBehaviour {
         image.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.one * 0.5f);
       }
     }
+    www.Dispose();
   }
 
   private IEnumerator LoadIcon() {
@@ -75,6 +76,7 @@ public class AWGameItem : MonoBehaviour {
         icon.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.one * 0.5f);
       }
     }
+    www.Dispose();
   }
 
   public void OnButtonClick() {

@@ -48,7 +48,7 @@ public class AdsManager : MonoBehaviour
 
 	void Awake()
 	{
-		instance = this;
+		if (instance == null) instance = this;
 	}
 
 	void Start()
@@ -130,6 +130,7 @@ public class AdsManager : MonoBehaviour
 
 	void OnDestroy()
 	{
+		if (instance != this) return;
 		instance = null;
 		ScenesManager.OnLoadComplete -= OnInitSceneLoad;
 		ScenesManager.OnLoadComplete -= OnSceneLoad;
@@ -407,11 +408,12 @@ public class AdsManager : MonoBehaviour
 	static float lastInterstitialTime;
 
 	/// <summary>
-	/// Polls every frame; an interstitial starts loading only when none exists and the interval
-	/// since the last reset has passed.
+	/// Polls every frame; after Init, an interstitial starts loading only when none exists and the
+	/// interval since the last reset has passed.
 	/// </summary>
 	void Update()
 	{
+		if (!inited) return;
 		if (hasPurchases) return;
 		if (interstitial != null) return;
 
@@ -468,7 +470,6 @@ public class AdsManager : MonoBehaviour
 	static void OnInterstitialLoaded(object sender, EventArgs args)
 	{
 		DebugLog("OnInterstitialLoaded");
-		if (OnInterstitialShow != null) OnInterstitialShow();
 	}
 
 	static void OnInterstitialFailedToLoad(object sender, GoogleMobileAds.Api.AdFailedToLoadEventArgs args)
@@ -481,6 +482,7 @@ public class AdsManager : MonoBehaviour
 	static void OnInterstitialOpening(object sender, EventArgs args)
 	{
 		DebugLog("OnInterstitialOpening");
+		if (OnInterstitialShow != null) OnInterstitialShow();
 	}
 
 	static void OnInterstitialClosed(object sender, EventArgs args)

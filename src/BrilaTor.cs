@@ -76,6 +76,7 @@ public class BrilaTor : MonoBehaviour
 		{
 			if (OnLoadError != null) OnLoadError();
 		}
+		www.Dispose();
 	}
 
 	void ParseJSON(string text)
@@ -88,6 +89,7 @@ public class BrilaTor : MonoBehaviour
 		// true only for this session until SetShown.
 		isNew = revision != storedRevision;
 		PlayerPrefs.SetInt(BRILATOR_PLAYERPREFS_KEY, revision);
+		storedRevision = revision;
 
 		descriptions = new List<GameDescription>();
 		for (int i = 0; i < data["games"].Count; i++)

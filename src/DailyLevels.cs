@@ -32,6 +32,7 @@ public class DailyLevels : MonoBehaviour {
 
   void OnDestroy() {
     instance = null;
+    isBundleLoading = false;
   }
 
   private IEnumerator _LoadLevels(System.Action<DailyLevelsResult> successCallback, System.Action<DailyLevelsResult> errorCallback) {

@@ -15,6 +15,8 @@ public class DailyWindow : WideWindow {
     private WaitingWindow waitingWindow;
 
     protected override void Start() {
+        base.Start();
+
         // The templates stay inactive in the hierarchy; only their clones are shown.
         sourceCompletedEasyLevelItem.SetActive(false);
         sourceUncompletedEasyLevelItem.SetActive(false);

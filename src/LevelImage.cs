@@ -110,7 +110,10 @@ public class LevelImage : MonoBehaviour
             transform.localPosition = pos;
             transform.localEulerAngles = angle;
 
-            spriteRenderer.transform.localScale = finishScale;
+            if (isFinish)
+            {
+                spriteRenderer.transform.localScale = finishScale;
+            }
         }
     }
 

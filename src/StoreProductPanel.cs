@@ -265,6 +265,7 @@ public class StoreProductPanel : MonoBehaviour
     {
         SoundManager.PlaySoundFX("tap");
 
+        RemovePurchaseListeners();
         AddPurchaseListeners();
 
         PurchaseManager.BuyProduct(PurchaseManager.products[productIndex].definition.storeSpecificId);

@@ -60,7 +60,7 @@ public class ThemeItem : MonoBehaviour
 					},
 					(DailyLevelsResult errorResult) =>
 					{
-						
+						loadingIndicator.SetActive(false);
 					});
 			}
 		}

@@ -19,6 +19,7 @@ public class WideWindow : Window {
 
   protected float initContainerHeight;
   protected float containerHeight;
+  Tween showTween;
 
   protected override void Awake() {
     Image bg = background.GetComponent<Image>();
@@ -53,6 +54,8 @@ public class WideWindow : Window {
     // included.
     yield return new WaitForEndOfFrame();
     yield return new WaitForEndOfFrame();
+    // A hide during the waits cancels the show.
+    if(!shown) yield break;
     DispatchOnShowStart();
     background.gameObject.SetActive(true);
     if(content != null) {
@@ -70,7 +73,7 @@ public class WideWindow : Window {
       // SetUpdate(true) runs the tweens on unscaled time, so they animate while the game is
       // paused.
       background.DOFade(1, 0.25f).SetUpdate(true).SetEase(Ease.OutQuad);
-      DOTween.To(() => { return containerHeight; }, x => containerHeight = x, initContainerHeight, 0.25f).SetUpdate(true).SetEase(Ease.OutQuad).OnUpdate(ShowWindowUpdate).OnComplete(ShowWindowComplete);
+      showTween = DOTween.To(() => { return containerHeight; }, x => containerHeight = x, initContainerHeight, 0.25f).SetUpdate(true).SetEase(Ease.OutQuad).OnUpdate(ShowWindowUpdate).OnComplete(ShowWindowComplete);
     }
   }
  
@@ -89,6 +92,9 @@ public class WideWindow : Window {
   protected override void HideWindow(bool immediate = false) {
     showComplete = false;
     DispatchOnHideStart();
+    if(showTween != null) {
+      showTween.Kill();
+    }
     // Immediate skips the tweens and destroys the window at once.
     if(immediate) {
       HideWindowComplete();

@@ -121,6 +121,7 @@ public class WindowsManager : MonoBehaviour {
     else {
       window = _CreateWindow(type, kind);
     }
+    openedWindows.Remove(window);
     openedWindows.Add(window);
     // The last sibling draws on top within its layer.
     window.transform.SetAsLastSibling();

@@ -187,6 +187,14 @@ public class ModesTests
 		DailyLevels.LoadBundle("d1", ok, null);
 		Assert.Equal(3, got.Count);
 		Assert.Same(got[0], got[2]);
+
+		// A new DailyLevels still loads after the old one was destroyed mid-download.
+		DailyLevels.LoadBundle("d2", ok, null);
+		UnityEngine.Object.DestroyImmediate(Run.Find<DailyLevels>());
+		App.instance.gameObject.AddComponent<DailyLevels>();
+		DailyLevels.LoadBundle("d3", ok, null);
+		Run.Seconds(0.5f);
+		Assert.Equal(4, got.Count);
 		Assert.Empty(Engine.errors);
 	}
 
@@ -247,7 +255,9 @@ public class ModesTests
 
 		// The bundle is missing: the no-internet message; once it is there, the level plays.
 		Run.Find<Lobby>().OnDailyButtonClick();
+		((RectTransform)Run.Window<DailyWindow>().background.transform).SetHeight(1920);
 		Run.Seconds(1);
+		Assert.Equal(1920, Run.Window<DailyWindow>().contentBack.GetHeight());
 		Assert.Equal(MessageDialog.Kind.Daily, Run.Window<MessageDialog>().kind);
 		Run.Window<MessageDialog>().OnOkButtonClick();
 		Run.Window<DailyWindow>().OnHardButtonClick();

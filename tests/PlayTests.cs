@@ -67,6 +67,11 @@ public class PlayTests
 		Assert.True(lobby.hardButton.activeSelf && lobby.blitzButton.activeSelf && lobby.themesButton.activeSelf && lobby.dailyButton.activeSelf);
 		Assert.False(lobby.lockedHardButton.activeSelf || lobby.lockedBlitzButton.activeSelf || lobby.lockedThemesButton.activeSelf || lobby.lockedDailyButton.activeSelf);
 
+		Click(lobby.OnStoreButtonClick);
+		Click(lobby.OnStoreButtonClick);
+		Input.PressKey(KeyCode.Escape);
+		Run.Seconds(1);
+		Assert.Equal(0, WindowsManager.openedWindowsCount);
 		Input.PressKey(KeyCode.Escape);
 		Run.Seconds(1);
 		ConfirmDialog quit = Run.Window<ConfirmDialog>();
@@ -303,7 +308,15 @@ public class PlayTests
 		Assert.Equal("Good! Now tap the next one.", tutorial.tutorialMessage.message.text);
 		Assert.Equal(level.imagePositions[level.images[1].positionIndex], tutorial.handPointer.transform.localPosition);
 
+		// A hinted pair kept through a reset, then the chain solved: no pointer timer outlives it.
+		UseHint();
+		Click(Run.Window<MessageDialog>().OnOkButtonClick);
+		UseHint();
+		Assert.Equal(new[] { 0, 1 }, Chain());
+		Play.TapIndex(3);
+		Run.Seconds(1);
 		Play.Solve();
+		Run.Seconds(5);
 		Click(level.OnTouchMaskClick, 3f);
 		tutorial = Run.Find<Tutorial>();
 		Assert.True(tutorial.tutorialMessage.shown);

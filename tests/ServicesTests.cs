@@ -29,6 +29,13 @@ public class ServicesTests
 		Assert.Equal("LevelsList", Run.scene);
 	}
 
+	/// <summary>Picks the first level in the levels list: a scene load.</summary>
+	static void EnterFirstLevel()
+	{
+		Run.Find<LevelsList>().GetComponentsInChildren<LevelItem>()[0].OnButtonClick();
+		Run.Seconds(2);
+	}
+
 	static MessageDialog Dialog()
 	{
 		return Run.Window<MessageDialog>();
@@ -84,6 +91,8 @@ public class ServicesTests
 		Assert.Equal(3, Profile.skipsCount);
 		Assert.Null(Dialog());
 
+		UnityEngine.Object.Destroy(new GameObject().AddComponent<AdsManager>().gameObject);
+		Run.Seconds(0.1f);
 		UnityPurchasing.SetStorePays(true);
 		panels[0].OnBuyButtonClick();
 		Run.Seconds(1);
@@ -112,22 +121,24 @@ public class ServicesTests
 		Assert.Equal(150, AdsManager.bannerHeight);
 		Assert.Equal(0.6f + 0.95f, Level.instance.transform.localPosition.y, 3);
 
-		int loaded = 0, closed = 0;
-		AdsManager.OnInterstitialShow += () => loaded++;
+		int shown = 0, closed = 0;
+		AdsManager.OnInterstitialShow += () => shown++;
 		AdsManager.OnInterstitialHide += () => closed++;
-		Run.Seconds(175);
-		Assert.Equal(0, loaded);
-		Run.Seconds(5);
-		Assert.Equal(1, loaded);
-		Assert.Equal(0, closed);
+		Run.Seconds(170);
 		ExitToList();
+		Assert.Equal(0, shown);
+		EnterFirstLevel();
+		Run.Seconds(3);
+		Assert.Equal(0, shown);
+		ExitToList();
+		Assert.Equal(1, shown);
 		Assert.Equal(1, closed);
-		Run.Find<LevelsList>().GetComponentsInChildren<LevelItem>()[0].OnButtonClick();
-		Run.Seconds(2);
+		EnterFirstLevel();
 		ExitToList();
-		Assert.Equal(1, loaded);
+		Assert.Equal(1, shown);
 		Run.Seconds(180);
-		Assert.Equal(2, loaded);
+		EnterFirstLevel();
+		Assert.Equal(2, shown);
 
 		Run.Fresh();
 		MobileAds.SetFailLoading(true);
@@ -157,13 +168,18 @@ public class ServicesTests
 		GDPRWindow gdpr = Run.Window<GDPRWindow>();
 		Assert.NotNull(gdpr);
 		Assert.False(gdpr.closeButton.activeSelf);
-		Run.Seconds(5);
+		int interstitials = 0;
+		AdsManager.OnInterstitialShow += () => interstitials++;
+		Run.Seconds(185);
 		Assert.False(AdsManager.isBannerLoaded);
 		gdpr.OnYesButtonClick();
 		Run.Seconds(2);
 		Assert.True(AdsManager.isBannerShown);
 		Assert.Equal(1, PlayerPrefs.GetInt("GDPR"));
 		Assert.Equal("Thank you! Ads will be personalised.", Dialog().message.text);
+		Dialog().OnOkButtonClick();
+		ExitToList();
+		Assert.Equal(0, interstitials);
 
 		Run.Restart(root);
 		Assert.Null(Run.Window<GDPRWindow>());
@@ -305,8 +321,8 @@ public class ServicesTests
 	public void InterstitialWaitsItsIntervalAgainAfterARewardedAd()
 	{
 		Run.Fresh();
-		int loaded = 0;
-		AdsManager.OnInterstitialShow += () => loaded++;
+		int shown = 0;
+		AdsManager.OnInterstitialShow += () => shown++;
 		Run.Seconds(100);
 		Level.instance.OnHintButtonClick();
 		Run.Seconds(1);
@@ -314,9 +330,11 @@ public class ServicesTests
 		Run.Seconds(1);
 		Assert.Equal(4, Profile.hintsCount);
 		Run.Seconds(170);
-		Assert.Equal(0, loaded);
-		Run.Seconds(15);
-		Assert.Equal(1, loaded);
+		ExitToList();
+		Assert.Equal(0, shown);
+		Run.Seconds(10);
+		EnterFirstLevel();
+		Assert.Equal(1, shown);
 		Assert.Empty(Engine.errors);
 	}
 
